@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Ticket
+{
+    public partial class App : Application
+    {
+    }
+}

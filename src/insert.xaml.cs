@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+using Ticket.Models;
+
+
+namespace Ticket
+{
+    /// <summary>
+    /// Logica di interazione per insert.xaml
+    /// </summary>
+    public partial class Insert : UserControl
+    {
+        public Insert()
+        {
+            InitializeComponent();
+            // Each Insert control creates its own MainViewModel, separate from the main window's.
+            this.DataContext = new global::Ticket.MainViewModel();
+        }
+    }
+}
