@@ -91,10 +91,11 @@ namespace Ticket
                             // drawn here, and the rest, which may still exceed 38, becomes the
                             // next drawn row. For example, 50 characters give rows of 38 and 12.
                             // Each wrapped line counts twice toward the page budget.
+                            // Wrapped lines are sliced from the trimmed text with its
+                            // replacements, like every other plain line.
+                            texto = sTexto;
                             if (texto.Length > maxCaracteres)
                             {
-                                // The untrimmed text is sliced here, so the replacements made by
-                                // ReemplazarCaracteres are lost for wrapped lines.
                                 sTexto = texto.Substring(0, maxCaracteres);
                                 textPosition = textPosition + (int)printFont.GetHeight(ev.Graphics) + espacio;
                                 Rectangle rectTitulo = new Rectangle(0, textPosition, 250, printFont.Height + 20);
@@ -190,11 +191,10 @@ namespace Ticket
             {
                 if (archivo.ExisteArchivo(CmdArgs[1]))
                 {
-                    // If the file argument is absolute, Path.Combine returns it unchanged. The
-                    // existence check above resolves relative paths against the working directory,
-                    // not StartupPath.
+                    // A relative file argument is read from the working directory, the same
+                    // place the existence check above looks.
                     streamToPrint = streamToPrint = new
-                       StreamReader(Path.Combine(Application.StartupPath, CmdArgs[1]), enc);
+                       StreamReader(CmdArgs[1], enc);
                     pd.PrintPage += new PrintPageEventHandler(this.pd_PrintPage);
                     pd.Print();
                 }
