@@ -20,7 +20,7 @@ namespace Ticket.Tests
 
         private static Process StartPrinter(params string[] args)
         {
-            var info = new ProcessStartInfo("mono") { UseShellExecute = false };
+            var info = new ProcessStartInfo("mono") { UseShellExecute = false, WorkingDirectory = Path.GetTempPath() };
             info.ArgumentList.Add(Path.Combine(ExeDir, "Impresion.exe"));
             foreach (var arg in args)
                 info.ArgumentList.Add(arg);
@@ -54,9 +54,9 @@ namespace Ticket.Tests
                     default: rows.Add($"Artículo {i}"); break;
                 }
             }
-            string file = Path.Combine(Path.GetTempPath(), "ticket-prueba.txt");
-            File.WriteAllLines(file, rows, Encoding.Latin1);
-            return file;
+            // Passed as users do, relative to the printer's working directory.
+            File.WriteAllLines(Path.Combine(Path.GetTempPath(), "ticket-prueba.txt"), rows, Encoding.Latin1);
+            return "ticket-prueba.txt";
         }
 
         private static string FirstRow(string pdf, int page)
