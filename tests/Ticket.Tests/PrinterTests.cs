@@ -20,19 +20,13 @@ namespace Ticket.Tests
 
         private static Process StartPrinter(params string[] args)
         {
-            var info = new ProcessStartInfo("mono") { UseShellExecute = false, WorkingDirectory = Path.GetTempPath() };
-            info.ArgumentList.Add(Path.Combine(ExeDir, "Impresion.exe"));
-            foreach (var arg in args)
-                info.ArgumentList.Add(arg);
-            return Process.Start(info);
+            var arguments = new[] { Path.Combine(ExeDir, "Impresion.exe") }.Concat(args);
+            return Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, WorkingDirectory = Path.GetTempPath() });
         }
 
         private static string Run(string file, params string[] args)
         {
-            var info = new ProcessStartInfo(file) { UseShellExecute = false, RedirectStandardOutput = true };
-            foreach (var arg in args)
-                info.ArgumentList.Add(arg);
-            using (var process = Process.Start(info))
+            using (var process = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true }))
             {
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
