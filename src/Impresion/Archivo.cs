@@ -14,7 +14,7 @@ namespace Ticket
         {
             // The log file is overwritten on each call, so it only ever holds the latest message,
             // prefixed with the local time.
-            mensaje = String.Format(System.DateTime.Now.ToString() + ":" + mensaje);
+            mensaje = String.Format("{0}:{1}", System.DateTime.Now.ToString(), mensaje);
             using (StreamWriter escritor = new System.IO.StreamWriter(fileName))
             {
                 escritor.Write(mensaje.ToString());

@@ -120,6 +120,11 @@ namespace Ticket.Tests
             string ticket = WriteTicket();
             AssertShowsAndLogs("El número de parámetros esta incorrecto", ticket);
             AssertShowsAndLogs("Impresora no valida", ticket, "");
+
+            // The log writes a message as it is, braces included.
+            string log = Path.Combine(Path.GetTempPath(), "log-prueba.txt");
+            new Archivo().CreaLog(log, "Error {0}");
+            Assert.EndsWith(":Error {0}", File.ReadAllText(log));
         }
     }
 }
