@@ -67,7 +67,7 @@ namespace Ticket
             set
             {
                 Status = value;
-                OnPropertyChanged(nameof(Status));
+                OnPropertyChanged(nameof(_status));
             }
         }
 
@@ -99,6 +99,12 @@ namespace Ticket
                 using (var context = new laravelContext())
                 {
                     var ticket = context.tickets.FirstOrDefault(t => t.id == ticketId);
+
+                    if (ticket == null)
+                    {
+                        System.Windows.MessageBox.Show($"Ticket con ID {ticketId} non trovato.");
+                        return;
+                    }
 
                     // The ticket is read before asking; nothing is removed or reloaded unless the
                     // user answers Yes.
@@ -295,6 +301,12 @@ namespace Ticket
                 // Assicurati che SelectedDevId sia impostato correttamente
                 var dev = context.devs.Find(SelectedDevId);
 
+                if (dev == null)
+                {
+                    System.Windows.MessageBox.Show($"Dev con ID {SelectedDevId} non trovato.");
+                    return;
+                }
+
                 var newTicket = new Models.ticket
                 {
                     date = DateTime.UtcNow,
@@ -325,6 +337,7 @@ namespace Ticket
                 context.SaveChanges();
             }
 
+            CaricaTicket(null);
         }
 
         /// <summary>
