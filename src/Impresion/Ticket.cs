@@ -56,6 +56,8 @@ namespace Ticket
             {
                 espacio = 5;
                 string sTexto = ReemplazarCaracteres(texto);
+                // Every branch below makes a new font for this row, so the previous row's is released.
+                printFont.Dispose();
 
                 // A line wrapped in asterisks is drawn as a barcode. It keeps its raw text,
                 // because accent replacement and trimming would change the encoded value.
@@ -87,14 +89,14 @@ namespace Ticket
                         else
                         {
                             espacio = 7;
-                            // Only plain lines wrap, and only once. The first 38 characters are
-                            // drawn here, and the rest, which may still exceed 38, becomes the
-                            // next drawn row. For example, 50 characters give rows of 38 and 12.
-                            // Each wrapped line counts twice toward the page budget.
+                            // Only plain lines wrap. Each full 38 characters are drawn here, and
+                            // the last piece, 38 or fewer, becomes the next drawn row. For example,
+                            // 50 characters give rows of 38 and 12, and 90 give 38, 38 and 14.
+                            // Each drawn row counts toward the page budget.
                             // Wrapped lines are sliced from the trimmed text with its
                             // replacements, like every other plain line.
                             texto = sTexto;
-                            if (texto.Length > maxCaracteres)
+                            while (texto.Length > maxCaracteres)
                             {
                                 sTexto = texto.Substring(0, maxCaracteres);
                                 textPosition = textPosition + (int)printFont.GetHeight(ev.Graphics) + espacio;
@@ -102,6 +104,7 @@ namespace Ticket
                                 ev.Graphics.DrawString(sTexto, printFont, Brushes.Black, rectTitulo, sf);
                                 count++;
                                 sTexto = texto.Substring(maxCaracteres);
+                                texto = sTexto;
                             }
                         }
                     }
@@ -196,7 +199,14 @@ namespace Ticket
                     streamToPrint = streamToPrint = new
                        StreamReader(CmdArgs[1], enc);
                     pd.PrintPage += new PrintPageEventHandler(this.pd_PrintPage);
-                    pd.Print();
+                    try
+                    {
+                        pd.Print();
+                    }
+                    finally
+                    {
+                        streamToPrint.Close();
+                    }
                 }
             }
             else
