@@ -214,9 +214,6 @@ namespace Ticket
                 MessageBox.Show("Impresora no valida");
                 archivo.CreaLog(archivoLog, "Impresora no valida");
             }
-
-            if (streamToPrint != null)
-                streamToPrint.Close();
         }
 
         protected override void Dispose(bool disposing)
