@@ -17,7 +17,7 @@ namespace Ticket
         private string _ticketObject;
         private string _assignedTo;
         private long _selectedDevId;
-        private string Status;
+        private string _status;
 
         public long SelectedTicketId { get; set; }
 
@@ -61,13 +61,13 @@ namespace Ticket
             }
         }
 
-        public string _status
+        public string Status
         {
-            get => Status;
+            get => _status;
             set
             {
-                Status = value;
-                OnPropertyChanged(nameof(_status));
+                _status = value;
+                OnPropertyChanged(nameof(Status));
             }
         }
 
