@@ -8,7 +8,7 @@ namespace Ticket
         public MainWindow()
         {
             InitializeComponent();
-            // This view model instance is separate from any created by Insert controls.
+            // The Insert control in MainWindow.xaml binds to this view model too.
             this.DataContext = new MainViewModel();
         }
     }

@@ -12,8 +12,8 @@ namespace Ticket
         public Insert()
         {
             InitializeComponent();
-            // Each Insert control creates its own MainViewModel, separate from the main window's.
-            this.DataContext = new global::Ticket.MainViewModel();
+            // MainWindow.xaml replaces this with the window's MainViewModel.
+            this.DataContext = new MainViewModel();
         }
     }
 }
