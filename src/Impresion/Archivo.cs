@@ -17,7 +17,7 @@ namespace Ticket
             mensaje = String.Format("{0}:{1}", System.DateTime.Now.ToString(), mensaje);
             using (StreamWriter escritor = new System.IO.StreamWriter(fileName))
             {
-                escritor.Write(mensaje.ToString());
+                escritor.Write(mensaje);
             }
         }
     }

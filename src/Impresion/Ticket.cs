@@ -183,7 +183,6 @@ namespace Ticket
             }
             printFont = new Font("Arial", 8, System.Drawing.FontStyle.Bold);
             PrintDocument pd = new PrintDocument();
-            Margins m = new Margins(0, 0, 0, 0);
 
             pd.PrinterSettings.PrinterName = CmdArgs[2];
 
@@ -196,7 +195,7 @@ namespace Ticket
                 {
                     // A relative file argument is read from the working directory, the same
                     // place the existence check above looks.
-                    streamToPrint = streamToPrint = new
+                    streamToPrint = new
                        StreamReader(CmdArgs[1], enc);
                     pd.PrintPage += new PrintPageEventHandler(this.pd_PrintPage);
                     try
