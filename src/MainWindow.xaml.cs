@@ -8,7 +8,7 @@ namespace Ticket
         public MainWindow()
         {
             InitializeComponent();
-            // The Insert control in MainWindow.xaml binds to this view model too.
+            // The Insert control inherits this view model, so a new ticket shows in the list.
             this.DataContext = new MainViewModel();
         }
     }

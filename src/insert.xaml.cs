@@ -12,8 +12,6 @@ namespace Ticket
         public Insert()
         {
             InitializeComponent();
-            // MainWindow.xaml replaces this with the window's MainViewModel.
-            this.DataContext = new MainViewModel();
         }
     }
 }
